@@ -424,7 +424,7 @@ namespace JALRAVIO.Screen
             // Values are copied even when screening failed partway, so the item always gets the
             // shared configuration's values.
             cell.Values = cellConfigsEntity.Values;
-
+            ScreenComplete?.Invoke(cell);
         }
 
         private bool CheckValue(RegionCellEntity value)
