@@ -101,6 +101,7 @@ namespace JALRAVIO.Screen.Tests
 
             Assert.Equal(new[] { "划痕", "脏污" }, cell.DetectedDef);
             Assert.Equal("划痕", cell.DefectType);
+            Assert.Equal("D", cell.QualityName);
             Assert.Equal("24,10", cell.DefectCenter);
             HOperatorSet.AreaCenter(cell.SmallImage, out HTuple area, out _, out _);
             Assert.Equal(60, area.D);
