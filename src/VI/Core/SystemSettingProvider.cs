@@ -13,7 +13,23 @@ namespace VI.Core
 
         public T GetSystemSetting<T>()
         {
-            using (FileStream stream = File.OpenRead(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Config", typeof(T).Name + ".xml")))
+            return Read<T>(ConfigPath(typeof(T).Name + ".xml"));
+        }
+
+        /// <summary>
+        /// The path of a file under Config/ in the application's base folder.
+        /// </summary>
+        internal static string ConfigPath(string fileName)
+        {
+            return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Config", fileName);
+        }
+
+        /// <summary>
+        /// Reads an XML file with XmlSerializer.
+        /// </summary>
+        internal static T Read<T>(string path)
+        {
+            using (FileStream stream = File.OpenRead(path))
             {
                 return (T)new XmlSerializer(typeof(T)).Deserialize(stream);
             }

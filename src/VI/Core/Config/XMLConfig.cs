@@ -1,6 +1,4 @@
-using System;
 using System.IO;
-using System.Xml.Serialization;
 
 namespace VI.Core.Config
 {
@@ -10,7 +8,7 @@ namespace VI.Core.Config
     /// </summary>
     public static class XMLConfig
     {
-        public static CellConfigs cellConfigEntity = Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Config", "CellConfig.xml"));
+        public static CellConfigs cellConfigEntity = Load(SystemSettingProvider.ConfigPath("CellConfig.xml"));
 
         /// <summary>
         /// The same object as cellConfigEntity.
@@ -22,14 +20,7 @@ namespace VI.Core.Config
 
         private static CellConfigs Load(string path)
         {
-            if (!File.Exists(path))
-            {
-                return null;
-            }
-            using (FileStream stream = File.OpenRead(path))
-            {
-                return (CellConfigs)new XmlSerializer(typeof(CellConfigs)).Deserialize(stream);
-            }
+            return File.Exists(path) ? SystemSettingProvider.Read<CellConfigs>(path) : null;
         }
     }
 }
