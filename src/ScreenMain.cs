@@ -106,13 +106,14 @@ namespace JALRAVIO.Screen
         {
             List<HObject> list = new List<HObject>();
             HObject objects;
-            // The returned regions are parts of objects, which is never disposed here.
+            // The returned regions are copies selected from objects, which is released after.
             HOperatorSet.Connection(hObject, out objects);
             for (int i = 0; i < objects.CountObj(); i++)
             {
                 // HALCON object indices start at 1.
                 list.Add(objects[i + 1]);
             }
+            objects.Dispose();
             return list;
         }
 
@@ -225,6 +226,8 @@ namespace JALRAVIO.Screen
                             // limits.
                             if (i < 100)
                                 regionCell.Add(Excute(ls[i]));
+                            else
+                                ls[i].Dispose();
                             
                            
                         }
@@ -451,7 +454,7 @@ namespace JALRAVIO.Screen
         {
             // Flag ANDs every factor in the big group, so the region matches only if all of them
             // pass. Any exception, for example a null measurement, is caught below, logged and
-            // leaves Flag as it was.
+            // counts as no match.
             bool Flag = true;
             try
             {
@@ -531,9 +534,8 @@ namespace JALRAVIO.Screen
                             case "面积":
                                 item.Size += value.DValue != null ? (value.DValue.D * Scale * Scale) : (value.Area.D * Scale * Scale);
                                 item.Value = item.Size.ToString("0.000");
-                                // Dictionary.Add throws on a duplicate key. A second matching
-                                // region of this group in the same item would end up in the catch.
-                                if (items.Key == "膜厚") { cell.ColorSource.Add(items.Key, item.Value); }
+                                // A later matching region of this group replaces the value with the new sum.
+                                if (items.Key == "膜厚") { cell.ColorSource[items.Key] = item.Value; }
                                 break;
                             case "长度":
                                 if (item.Label == "长度")
@@ -577,9 +579,7 @@ namespace JALRAVIO.Screen
                                 {
                                     item.Value = value.DValue.D.ToString("0.00");
                                     var key = item.Label.Replace("通道平均", "");
-                                    // Add throws if this channel was already recorded for the
-                                    // item.
-                                    cell.ColorSource.Add(key, item.Value);
+                                    cell.ColorSource[key] = item.Value;
                                     if (key == XMLConfig.CellConfig.UsedColorChanel)
                                     {
                                         CheckColor(cell, value.DValue.D);
@@ -606,6 +606,7 @@ namespace JALRAVIO.Screen
 
             catch (Exception)
             {
+                Flag = false;
                 Logger.InfoFormat("[筛选]{0}缺陷没有值", items.Key);
             }
 
@@ -639,7 +640,15 @@ namespace JALRAVIO.Screen
 
                     }
                     if (detections[i].Value is HObject)
-                        HOperatorSet.Union2(hObject, (HObject)detections[i].Value, out hObject);
+                    {
+                        // Each intermediate union is released once the next one holds it; the
+                        // caller's own region is not.
+                        HObject union;
+                        HOperatorSet.Union2(hObject, (HObject)detections[i].Value, out union);
+                        if (hObject != detections[i].Value)
+                            hObject.Dispose();
+                        hObject = union;
+                    }
                 }
             }
             return hObject;

@@ -193,6 +193,19 @@ namespace JALRAVIO.Screen.Tests
 
             // The single pixel has no size, so only the 20 × 10 rectangle counts.
             Assert.Equal(new[] { "0.500", "1.000", "0.950", "0.450", "0.950", "0.450", "1" }, items.Select(a => a.Value));
+
+            // 膜厚 records its summed area for each matching region; the second must not stop the count.
+            var film = new List<ConfigItemEntity> { Item("面积", "面积"), Item("数量", "数量") };
+            film.ForEach(a => a.BigGroup = "膜厚");
+            Cell two = RegionCell("film", ("x", Rectangle(0, 0, 9, 19)), ("x", Rectangle(20, 0, 29, 19)));
+            OwnScreen(Defect("x", items: film)).ScreenAll(two);
+            Assert.Equal(new[] { "1.000", "2" }, film.Select(a => a.Value));
+            Assert.Equal("1.000", two.ColorSource["膜厚"]);
+
+            // A region has no channel, so a colour factor cannot pass and no size is recorded.
+            Cell mixed = RegionCell("mixed", ("x", Rectangle(0, 0, 9, 19)));
+            OwnScreen(Defect("x", items: new List<ConfigItemEntity> { Item("面积", "面积"), Item("R", "颜色") })).ScreenAll(mixed);
+            Assert.Equal("0.000", mixed.Values.Last());
         }
 
         [Fact]
