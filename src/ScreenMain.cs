@@ -58,7 +58,7 @@ namespace JALRAVIO.Screen
             // The channel is matched by its name with the channel-average suffix removed.
             if (detection.Name.Replace("通道平均", "") == XMLConfig.CellConfig.UsedColorChanel)
             {
-                double colorValue = Convert.ToDouble(((HTuple)detection.Value).D);
+                double colorValue = ((HTuple)detection.Value).D;
 
                 // Colour ranges are half-open, from Min inclusive up to Max exclusive. The class
                 // is the index in the configured list. A value outside every range falls back to
@@ -73,10 +73,9 @@ namespace JALRAVIO.Screen
             }
             return cell;
         }
-        public void CheckColor(Cell cell, double detection)
+        public void CheckColor(Cell cell, double colorValue)
         {
-            double colorValue = detection;
-            cell.ColorValue = detection;
+            cell.ColorValue = colorValue;
             var color = XMLConfig.CellConfig.Colors.Where(a => a.Max > colorValue && a.Min <= colorValue).FirstOrDefault();
             if (color == null)
             {
@@ -251,7 +250,7 @@ namespace JALRAVIO.Screen
                         {
                             foreach (DefetsConfigs def in configs)//检测到的缺陷，根据用户输入进行比较
                             {
-                                foreach (var items in def.Items.GroupBy(a => a.BigGroup).ToList())
+                                foreach (var items in def.Items.GroupBy(a => a.BigGroup))
                                 {
                                     // CheckValue runs once per big group, so a region without
                                     // measurements logs one "no value" line per group and per
@@ -267,17 +266,17 @@ namespace JALRAVIO.Screen
                                             // region rather than the last one. ResValue is
                                             // whatever the last checked factor in CheckItems
                                             // wrote.
-                                            if (ti.ResValue != null && SizeHead[def.TypeLabel] < ti.ResValue.D * Convert.ToDouble(def.Priority))
+                                            if (ti.ResValue != null && SizeHead[def.TypeLabel] < ti.ResValue.D * def.Priority)
                                             {
                                                 if (!SmallImg.ContainsKey(def.TypeLabel))
                                                 {
-                                                    SmallImg.Add(def.TypeLabel, new ImageAndSize() { image = ti.img, size = ti.ResValue.D, priority = Convert.ToDouble(def.Priority) });
+                                                    SmallImg.Add(def.TypeLabel, new ImageAndSize() { image = ti.img, size = ti.ResValue.D, priority = def.Priority });
                                                 }
                                                 else
                                                 {
-                                                    SmallImg[def.TypeLabel] = new ImageAndSize() { image = ti.img, size = ti.ResValue.D, priority = Convert.ToDouble(def.Priority) };
+                                                    SmallImg[def.TypeLabel] = new ImageAndSize() { image = ti.img, size = ti.ResValue.D, priority = def.Priority };
                                                 }
-                                                SizeHead[def.TypeLabel] = ti.ResValue.D * Convert.ToDouble(def.Priority);
+                                                SizeHead[def.TypeLabel] = ti.ResValue.D * def.Priority;
 
                                                 defectsCenter[def.TypeLabel] = string.Format("{0},{1}", ti.CenterX, ti.CenterY);
 
@@ -315,7 +314,7 @@ namespace JALRAVIO.Screen
                                         foreach (var item1 in bigGroupItem)//大区域下的每个因素
                                         {
 
-                                            foreach (var item2 in select.Where(a => a.Label == item1.Label).ToList())
+                                            foreach (var item2 in select.Where(a => a.Label == item1.Label))
                                             {
                                                 flag2 &= CheckItem(item2, Convert.ToDouble(item1.Value));
                                             }
@@ -330,14 +329,7 @@ namespace JALRAVIO.Screen
                                     }
                                     foreach (var item1 in bigGroupItem)
                                     {
-                                        if (flag)
-                                        {
-                                            item1.Flag = true;
-                                        }
-                                        else
-                                        {
-                                            item1.Flag = false;
-                                        }
+                                        item1.Flag = flag;
 
 
                                         // Property change events are detached while IsOk is
@@ -368,7 +360,7 @@ namespace JALRAVIO.Screen
 
 
                 var maxLevel = defs.OrderByDescending(a => a.Level).Where(a => !a.IsOk)
-                    .Select(a => a.Level).Distinct().ToList().FirstOrDefault();
+                    .Select(a => a.Level).FirstOrDefault();
 
                 var maxLevelDefLabels = defs.Where(a => a.Level == maxLevel && !a.IsOk).Select(a => a.TypeLabel).ToList();
 
@@ -600,7 +592,7 @@ namespace JALRAVIO.Screen
 
                         item.Count++;
 
-                    };
+                    }
                 }
             }
 
@@ -632,7 +624,7 @@ namespace JALRAVIO.Screen
                     // Non-region values are ignored, and null comes back when none exist.
                     if (hObject == null && detections[i].Value is HObject)
                     {
-                        hObject = ((HObject)detections[i].Value);
+                        hObject = (HObject)detections[i].Value;
                         if (hObject != null && hObject.IsInitialized())
                         {
                             HOperatorSet.Union1(hObject, out hObject);
@@ -694,7 +686,7 @@ namespace JALRAVIO.Screen
             _cellregion.Row1 = hv_Row1Small.TupleInt();
             _cellregion.Column1 = hv_Column1Small.TupleInt();
             _cellregion.Row2 = hv_Row2Small.TupleInt();
-            _cellregion.Column2 = (hv_Column2Small).TupleInt();
+            _cellregion.Column2 = hv_Column2Small.TupleInt();
             // SmallestRectangle2 returns half lengths, so the sides are doubled. For example half
             // lengths 3 and 7 give a width of 6 and a length of 14. All values are cut to
             // integers.
