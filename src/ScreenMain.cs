@@ -217,21 +217,21 @@ namespace JALRAVIO.Screen
                     detection.UnionedRegion = UnionDetection(detection.Items);//联合，方便计算相同等级覆盖问题
                     if (detection.UnionedRegion!=null)
                     {
-                        List<HObject> ls = AreaPrimary(detection.UnionedRegion);//获得所有的区域并计算
-                        for (int i = 0; i < ls.Count; i++)
+                        List<HObject> parts = AreaPrimary(detection.UnionedRegion);//获得所有的区域并计算
+                        for (int i = 0; i < parts.Count; i++)
                         {
                             // Only the first 100 connected regions are measured, which bounds time
                             // on noisy images. Regions past that limit are never compared with the
                             // limits.
                             if (i < 100)
-                                regionCell.Add(Excute(ls[i]));
+                                regionCell.Add(Excute(parts[i]));
                             else
-                                ls[i].Dispose();
+                                parts[i].Dispose();
                             
                            
                         }
-                        if (ls.Count > 100)
-                            Logger.InfoFormat("[筛选]{0}区域数量为{1}个，超过100个", detection.Name, ls.Count);
+                        if (parts.Count > 100)
+                            Logger.InfoFormat("[筛选]{0}区域数量为{1}个，超过100个", detection.Name, parts.Count);
                     }
                     else
                     {
@@ -246,7 +246,7 @@ namespace JALRAVIO.Screen
                     }
                     if (configs != null && configs.Count > 0)//是否存在检测列表里的缺陷
                     {
-                        foreach (RegionCellEntity ti in regionCell)//所有的区域
+                        foreach (RegionCellEntity region in regionCell)//所有的区域
                         {
                             foreach (DefetsConfigs def in configs)//检测到的缺陷，根据用户输入进行比较
                             {
@@ -255,9 +255,9 @@ namespace JALRAVIO.Screen
                                     // CheckValue runs once per big group, so a region without
                                     // measurements logs one "no value" line per group and per
                                     // type.
-                                    if (CheckValue(ti))
+                                    if (CheckValue(region))
                                     {
-                                        if (CheckItems(cell, items, ti))
+                                        if (CheckItems(cell, items, region))
                                         {
                                             // SizeHead keeps, per defect type, the largest size
                                             // times priority seen so far. For example a region of
@@ -266,19 +266,19 @@ namespace JALRAVIO.Screen
                                             // region rather than the last one. ResValue is
                                             // whatever the last checked factor in CheckItems
                                             // wrote.
-                                            if (ti.ResValue != null && SizeHead[def.TypeLabel] < ti.ResValue.D * def.Priority)
+                                            if (region.ResValue != null && SizeHead[def.TypeLabel] < region.ResValue.D * def.Priority)
                                             {
                                                 if (!SmallImg.ContainsKey(def.TypeLabel))
                                                 {
-                                                    SmallImg.Add(def.TypeLabel, new ImageAndSize() { image = ti.img, size = ti.ResValue.D, priority = def.Priority });
+                                                    SmallImg.Add(def.TypeLabel, new ImageAndSize() { image = region.img, size = region.ResValue.D, priority = def.Priority });
                                                 }
                                                 else
                                                 {
-                                                    SmallImg[def.TypeLabel] = new ImageAndSize() { image = ti.img, size = ti.ResValue.D, priority = def.Priority };
+                                                    SmallImg[def.TypeLabel] = new ImageAndSize() { image = region.img, size = region.ResValue.D, priority = def.Priority };
                                                 }
-                                                SizeHead[def.TypeLabel] = ti.ResValue.D * def.Priority;
+                                                SizeHead[def.TypeLabel] = region.ResValue.D * def.Priority;
 
-                                                defectsCenter[def.TypeLabel] = string.Format("{0},{1}", ti.CenterX, ti.CenterY);
+                                                defectsCenter[def.TypeLabel] = string.Format("{0},{1}", region.CenterX, region.CenterY);
 
                                             }
                                         }
@@ -294,60 +294,60 @@ namespace JALRAVIO.Screen
                             }
                         }
 
-                        foreach (DefetsConfigs item in configs)
+                        foreach (DefetsConfigs def in configs)
                         {
-                            var bigGroupItems = item.Items.GroupBy(a => a.BigGroup).ToList();
+                            var bigGroupItems = def.Items.GroupBy(a => a.BigGroup).ToList();
                             foreach (var bigGroupItem in bigGroupItems)//根据大区域
                             {
-                                // Selects within a big group are grouped by Group. A region flags
-                                // a factor only when every select item for it in that group passes
-                                // (flag2). The big group stays OK only if every group has at least
-                                // one failing check, because flag &= !flag2. So a single fully
-                                // matching group marks the whole type as not OK.
-                                selects = item.Selects.Where(a => a.BigGroup == bigGroupItem.First().BigGroup).GroupBy(a => a.Group).ToList();
+                                // Selects within a big group are grouped by Group. A group matches
+                                // only when every select item for its factors passes
+                                // (groupMatched). The big group stays OK only if every group has at
+                                // least one failing check, because bigGroupOk &= !groupMatched. So
+                                // a single fully matching group marks the whole type as not OK.
+                                selects = def.Selects.Where(a => a.BigGroup == bigGroupItem.First().BigGroup).GroupBy(a => a.Group).ToList();
                                 if (selects.Count > 0)
                                 {
-                                    bool flag = true;
+                                    bool bigGroupOk = true;
                                     foreach (var select in selects)
                                     {
-                                        bool flag2 = true;
-                                        foreach (var item1 in bigGroupItem)//大区域下的每个因素
+                                        bool groupMatched = true;
+                                        foreach (var factor in bigGroupItem)//大区域下的每个因素
                                         {
 
-                                            foreach (var item2 in select.Where(a => a.Label == item1.Label))
+                                            foreach (var limit in select.Where(a => a.Label == factor.Label))
                                             {
-                                                flag2 &= CheckItem(item2, Convert.ToDouble(item1.Value));
+                                                groupMatched &= CheckItem(limit, Convert.ToDouble(factor.Value));
                                             }
 
                                             // This flag is per factor and is overwritten by the
                                             // next group. The loop below then gives every factor
                                             // in the big group the same group-level result.
-                                            item1.Flag = !flag2;
+                                            factor.Flag = !groupMatched;
                                         }
-                                        flag &= !flag2;
+                                        bigGroupOk &= !groupMatched;
 
                                     }
-                                    foreach (var item1 in bigGroupItem)
+                                    foreach (var factor in bigGroupItem)
                                     {
-                                        item1.Flag = flag;
+                                        factor.Flag = bigGroupOk;
 
 
                                         // Property change events are detached while IsOk is
                                         // changed, so listeners are not told once per factor. They
                                         // must be reattached after each change or later updates
                                         // stay silent.
-                                        item.RemovePropertyChangedEvent();
+                                        def.RemovePropertyChangedEvent();
 
-                                        item.IsOk &= flag;
+                                        def.IsOk &= bigGroupOk;
 
-                                        item.AddPropertyChangedEvent();
+                                        def.AddPropertyChangedEvent();
                                     }
                                 }
                             }
 
-                            if (!item.IsOk)
+                            if (!def.IsOk)
                             {
-                                defectsName.Add(item.TypeLabel);
+                                defectsName.Add(def.TypeLabel);
                             }
                         }
 
@@ -370,7 +370,7 @@ namespace JALRAVIO.Screen
                 // type, size, center or thumbnail is set.
                 string finalDef = SizeHead.Where(a => maxLevelDefLabels.Contains(a.Key)).OrderBy(a => a.Value).LastOrDefault().Key;
 
-                DefetsConfigs re = defs.Where(a => a.TypeLabel == finalDef).FirstOrDefault(); //已经确定的缺陷全部信息
+                DefetsConfigs finalConfig = defs.Where(a => a.TypeLabel == finalDef).FirstOrDefault(); //已经确定的缺陷全部信息
 
                 cell.DetectedDef = defectsName;
 
@@ -384,12 +384,12 @@ namespace JALRAVIO.Screen
                     cell.DefectCenter = defectsCenter[finalDef];
                 }
 
-                if (re != null)//判断质量挡位
+                if (finalConfig != null)//判断质量挡位
                 {
-                    if (cellConfigsEntity.Qualitys.Where(b => b.Label == re.QualityName).FirstOrDefault() != null)
+                    if (cellConfigsEntity.Qualitys.Where(b => b.Label == finalConfig.QualityName).FirstOrDefault() != null)
                     {
-                        cell.QualityName = re.QualityName;
-                        cell.DefectType = re.TypeLabel;
+                        cell.QualityName = finalConfig.QualityName;
+                        cell.DefectType = finalConfig.TypeLabel;
                     }
                     else
                     {
